@@ -21,11 +21,11 @@ namespace Google.AndroidSparse.Parsers
 
         public IParser ParseBytes(Stream outStream, byte[] buffer, ref int offset, ref int count)
         {
-            var immutableCount = (int)Math.Min(count, _chunkSize - _bytesParsed);
-            outStream.Write(buffer, offset, immutableCount);
-            _bytesParsed += immutableCount;
-            offset += immutableCount;
-            count -= immutableCount;
+            var bytesToWrite = (int)Math.Min(count, _chunkSize - _bytesParsed);
+            outStream.Write(buffer, offset, bytesToWrite);
+            _bytesParsed += bytesToWrite;
+            offset += bytesToWrite;
+            count -= bytesToWrite;
 
             return _bytesParsed != _chunkSize ? this : (IParser)new ChunkHeaderParser(_remainingSize);
         }
