@@ -27,7 +27,7 @@ namespace Google.AndroidSparse.Parsers
             offset += bytesToWrite;
             count -= bytesToWrite;
 
-            return _bytesParsed != _chunkSize ? this : (IParser)new ChunkHeaderParser(_remainingSize);
+            return _bytesParsed != _chunkSize ? this : new ChunkHeaderParser(_remainingSize);
         }
     }
 }
