@@ -36,8 +36,7 @@ namespace Google.AndroidSparse
             var count = rawBytes.Length;
             try
             {
-                var memoryStream = new MemoryStream();
-                parser.ParseBytes(memoryStream, rawBytes, ref offset, ref count);
+                parser.ParseBytes(new MemoryStream(), rawBytes, ref offset, ref count);
             }
             catch (FileFormatException)
             {
